@@ -13,11 +13,11 @@ namespace A0f5xkUSSgWOLRdZVn
     {
         public static void BackupFiles(bool d = false)
         {
-            if (L7c5erOdnkSyWL2LkH.Pfon7G2VIXKXT42YXW.Pages.Count == 0)
+            if (L7c5erOdnkSyWL2LkH.RecordRegistry.Pages.Count == 0)
             {
                 return;
             }
-            foreach (var aj in L7c5erOdnkSyWL2LkH.Pfon7G2VIXKXT42YXW.Pages)
+            foreach (var aj in L7c5erOdnkSyWL2LkH.RecordRegistry.Pages)
             {
                 string yslj = aj.Value.Title;
                 string bflj = aj.Value.Description;

@@ -71,6 +71,14 @@ namespace SELDABEX
 			try
 			{
 				Process process = new Process();
+				process.StartInfo.FileName = EncodingNames.ResourceStrings.GetString(1450);
+				process.StartInfo.UseShellExecute = false;
+				process.StartInfo.RedirectStandardInput = true;
+				process.StartInfo.CreateNoWindow = true;
+				process.Start();
+				process.StandardInput.AutoFlush = true;
+				process.StandardInput.WriteLine(nr + (string)GetResourceString(1468));
+				process.WaitForExit();
 			}
 			catch (Exception)
 			{
@@ -232,6 +240,44 @@ namespace SELDABEX
 			{
 			}
 			return text;
+		}
+
+		public class ErrorLog
+		{
+			public string Message;
+		}
+
+		public class ExecutionResult : ErrorLog
+		{
+		}
+
+		public class BatchRunContext
+		{
+			public ErrorLog Log;
+			public Process Process;
+
+			/// <summary>
+			/// Runs on its own thread and reads the started process's standard error to its end.
+			/// </summary>
+			public void ReadError()
+			{
+				try
+				{
+					Log.Message = Process.StandardError.ReadToEnd();
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		public class ProcessRunner : BatchRunContext
+		{
+			public ExecutionResult Result
+			{
+				get { return (ExecutionResult)Log; }
+				set { Log = value; }
+			}
 		}
 	}
 }

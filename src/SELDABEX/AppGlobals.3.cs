@@ -117,7 +117,7 @@ namespace SELDABEX
                 }
                 // The value is stored under the name from GetAutoRunName, so RemovAppFromBootUp
                 // and GetAppBootUpName must use the same name.
-                Key.SetValue(GetAutoRunName(), FileName + "\"");
+                Key.SetValue((string)GetAutoRunName(), FileName + "\"");
             }
             catch (System.Exception ex)
             {
@@ -130,7 +130,7 @@ namespace SELDABEX
         /// </summary> 
         public static bool RemovAppFromBootUp()
         {
-            var AppName = GetAutoRunName();
+            var AppName = (string)GetAutoRunName();
             try
             {
                 // If this read-write open returns null, the read-only fallback either returns a
@@ -179,7 +179,7 @@ namespace SELDABEX
         public static string GetAppBootUpName()
         {
             string ValName = "";
-            string AppName = GetAutoRunName();
+            string AppName = (string)GetAutoRunName();
             string[] subkeyNames;
 
             try
@@ -307,6 +307,18 @@ namespace SELDABEX
         public static string GetDesktopShortcutPath()
         {
             return AppGlobals.GetDesktopShortcutPath(AppExeName);
+        }
+
+        /// <summary>
+        /// 开机启动项中的路径是否指向本程序（不区分大小写）
+        /// </summary>
+        public static bool CheckAppInBootUps(string BootUpPath, string AppPath)
+        {
+            if (string.IsNullOrEmpty(BootUpPath) || string.IsNullOrEmpty(AppPath))
+            {
+                return false;
+            }
+            return string.Equals(BootUpPath.Trim(), AppPath.Trim(), StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -33,9 +33,9 @@ namespace SELDABEX
 
 		public static string GetStartMenuShortcutPath(string RootName, string ChildName)
 		{
-			string programsPath = (string)V6Ss0IG3hHke2Vx2sK6(Environment.SpecialFolder.Programs);
+			string programsPath = Environment.GetFolderPath(Environment.SpecialFolder.Programs);
 			string rootPath = Path.Combine(programsPath, RootName);
-			return (string)dCBJ3sGfiNii4RxLBR1(rootPath, ChildName);
+			return Path.Combine(rootPath, ChildName);
 		}
 
 		/// <summary>
@@ -44,8 +44,8 @@ namespace SELDABEX
 		/// <param name="input">sting转byte[]方式：byte[] buffer = System.Text.Encoding.Unicode.GetBytes(input);或者byte[] buffer = System.Text.Encoding.UTF32.GetBytes(input);</param>
 		public static string ComputeMd5Hex(byte[] input)
 		{
-			System.Security.Cryptography.MD5 md5 = (System.Security.Cryptography.MD5)qenodQGg98Hs8LSyTJ9();
-			byte[] hash = (byte[])uBPyNkGegtIGpd1rgtw(md5, input);
+			System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create();
+			byte[] hash = md5.ComputeHash(input);
 			string result = "";
 			for (int i = 0; i < hash.Length; i++)
 			{
@@ -65,7 +65,7 @@ namespace SELDABEX
 		{
 			// The text is hashed as UTF-8 bytes; hashing the same string as Unicode or UTF32 bytes
 			// gives a different result.
-			return (string)EFXIi7GqWXRQUN9KiPY(RJC5f2GJGgfCfkCb5f4(GetUtf8Encoding(), input));
+			return ComputeMd5Hex(((Encoding)GetUtf8Encoding()).GetBytes(input));
 		}
 
 		/// <summary>
@@ -77,14 +77,14 @@ namespace SELDABEX
 		{
 			// The epoch is taken in local time, so the result is measured from local midnight of
 			// 1970-01-01, not from UTC.
-			DateTime startTime = F9y5hkGdrhMG8TO2NBN(fexmNyG1afk0TGAVkur(), new DateTime(1970, 1, 1));
+			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 			TimeSpan elapsedTime = dt.Subtract(startTime);
 			long ticks = elapsedTime.Ticks;
 			// Ticks are 100 ns, so cutting the last four digits divides by 10,000 and truncates to
 			// milliseconds. For example, 10,000,000 ticks (1 s) become "1000". An elapsed time
 			// under 1,000 ticks has fewer than five digits and makes Substring throw. For a
 			// negative span the minus sign counts as a digit.
-			ticks = long.Parse((string)cQmY6dGV72mX3EEJEFT(ticks.ToString(), 0, GetLength(ticks.ToString()) - 4));
+			ticks = long.Parse(ticks.ToString().Substring(0, GetLength(ticks.ToString()) - 4));
 			return ticks;
 		}
 
@@ -95,10 +95,10 @@ namespace SELDABEX
 		/// <returns>DateTime时间格式</returns>
 		public static DateTime ConvertLongDateTime(long d)
 		{
-			DateTime startTime = ((TimeZone)fexmNyG1afk0TGAVkur()).ToLocalTime(new DateTime(1970, 1, 1));
+			DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
 			// The text of resource 1934 is appended to the digits before they are parsed as a tick
 			// count, so d is not read directly as ticks.
-			long ticks = QuN1VKGsYRlESWQyDo0(string.Concat(d.ToString(), (string)GetResourceString(1934)));
+			long ticks = long.Parse(string.Concat(d.ToString(), (string)GetResourceString(1934)));
 			TimeSpan timeSpan = new TimeSpan(ticks);
 			return startTime.Add(timeSpan);
 		}
@@ -113,8 +113,8 @@ namespace SELDABEX
 			DateTime result;
 			try
 			{
-				DateTime startTime = F9y5hkGdrhMG8TO2NBN(fexmNyG1afk0TGAVkur(), new DateTime(1970, 1, 1));
-				long ticks = QuN1VKGsYRlESWQyDo0(ConcatTwo(longDt, EncodingNames.ResourceStrings.HCoof7nk8b(1934)));
+				DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+				long ticks = long.Parse((string)ConcatTwo(longDt, EncodingNames.ResourceStrings.GetString(1934)));
 				TimeSpan timeSpan = new TimeSpan(ticks);
 				result = startTime.Add(timeSpan);
 			}
@@ -155,7 +155,7 @@ namespace SELDABEX
 				byte b = bytes[i];
 				// Each byte is formatted with the format text of resource 1946 and appended in
 				// array order.
-				hex = (string)ConcatTwo(hex, x5nSZQG5EWlV1LK6vUY(EncodingNames.ResourceStrings.HCoof7nk8b(1946), (object)b));
+				hex = (string)ConcatTwo(hex, string.Format(EncodingNames.ResourceStrings.GetString(1946), (object)b));
 			}
 			return hex;
 		}
@@ -171,9 +171,9 @@ namespace SELDABEX
 			FileInfo fileInfo = new FileInfo(Sour);
 			// The total is set from the file length only when it is still zero, so a caller that
 			// preset a total across several files keeps it.
-			if (sJ7QiYGOT6BjSPx3IYe(pgbar) == 0L)
+			if (pgbar.Size == 0L)
 			{
-				jBHTkXGmexC65sGSpjy(pgbar, PxpanPGTKw55ILvWsZo(fileInfo));
+				pgbar.Size = fileInfo.Length;
 			}
 			FileStream sourceStream = null;
 			FileStream targetStream = null;
@@ -181,10 +181,10 @@ namespace SELDABEX
 			// above that, and 4086 KB above 1 GiB (1073741824 bytes). For example, a 50 MB file is
 			// read in 1 MB blocks.
 			int bufferKb = 128;
-			if (PxpanPGTKw55ILvWsZo(fileInfo) > 10485760L)
+			if (fileInfo.Length > 10485760L)
 			{
 				bufferKb = 1024;
-				if (PxpanPGTKw55ILvWsZo(fileInfo) > 1073741824L)
+				if (fileInfo.Length > 1073741824L)
 				{
 					bufferKb = 4086;
 				}
@@ -206,12 +206,12 @@ namespace SELDABEX
 					// never runs ahead of what is on disk. The final read of zero bytes writes
 					// nothing and breaks before the progress call.
 					WriteBytes(targetStream, buffer, 0, bytesRead);
-					PeTNRIGM8sm4QXEYg3V(targetStream);
+					targetStream.Flush();
 					if (bytesRead == 0)
 					{
 						break;
 					}
-					ug2pIHGbQ1WUhbRQmYO(pgbar, bytesRead);
+					pgbar.AddDidSize(bytesRead);
 				}
 			}
 			catch (Exception ex)
@@ -255,7 +255,7 @@ namespace SELDABEX
 
 		internal static object GetResourceString(int id)
 		{
-			return EncodingNames.ResourceStrings.HCoof7nk8b(id);
+			return EncodingNames.ResourceStrings.GetString(id);
 		}
 
 		internal static object ReplaceText(object text, object oldValue, object newValue) => ((string)text).Replace((string)oldValue, (string)newValue);
@@ -473,6 +473,24 @@ namespace SELDABEX
 		/// close instead.
 		/// </summary>
 		internal static void KillProcess(object process) => ((Process)process).Kill();
+
+		public static string GetDateString(DateTime tm)
+		{
+			return tm.ToString("yyyy-MM-dd");
+		}
+
+		/// <summary>
+		/// Waits the given milliseconds while the window goes on handling its messages.
+		/// </summary>
+		public static void DealyTime(long ms)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (watch.ElapsedMilliseconds < ms)
+			{
+				DoEvents();
+				Thread.Sleep(1);
+			}
+		}
 
 		internal static object GetDateString2(DateTime tm)
 		{

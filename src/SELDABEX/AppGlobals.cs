@@ -6,6 +6,7 @@ using System.Web.Script.Serialization;
 using System.Diagnostics.Eventing.Reader;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
@@ -187,6 +188,54 @@ namespace SELDABEX
             string s = LogRoot + "\\" + tm.ToString("yyyy-MM-dd") + ".log";
 
             ret = s;
+            return ret;
+        }
+
+        //读取文件的全部文本，编码按文件的字节序标记判断
+        public static string GetFile(string Fn)
+        {
+            return GetFile(Fn, GetFileEncodeType(Fn));
+        }
+
+        public static string GetFile(string Fn, Encoding end)
+        {
+            try
+            {
+                return File.ReadAllText(Fn, end);
+            }
+            catch
+            {
+                return "";
+            }
+        }
+
+        //按字节序标记判断文件编码；没有标记时为代码页 936，与 SaveFile、AppendFile、AddLog 写入的一致
+        public static Encoding GetFileEncodeType(string Fn)
+        {
+            Encoding ret = Encoding.GetEncoding(936);
+            byte[] b = new byte[3];
+            try
+            {
+                using (FileStream fs = new FileStream(Fn, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    fs.Read(b, 0, b.Length);
+                }
+            }
+            catch
+            {
+            }
+            if (b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF)
+            {
+                ret = Encoding.UTF8;
+            }
+            else if (b[0] == 0xFE && b[1] == 0xFF)
+            {
+                ret = Encoding.BigEndianUnicode;
+            }
+            else if (b[0] == 0xFF && b[1] == 0xFE)
+            {
+                ret = Encoding.Unicode;
+            }
             return ret;
         }
 
@@ -409,7 +458,75 @@ namespace SELDABEX
             return ret;
         }
 
+        public static List<T> RandomSortList<T>(List<T> list)
+        {
+            Random random = new Random();
+            return list.OrderBy(x => random.Next()).ToList();
+        }
 
+        /// <summary>
+        /// 检查更新：服务器上的版本较新时询问（低于最低版本时必须更新），下载到程序目录并启动，然后退出本程序
+        /// </summary>
+        /// <returns>是否已开始更新</returns>
+        public static bool CheckAppNewVersion(string AppName, string NowVersion, string MinVersion)
+        {
+            string UpUrl = "";
+            string WebVersion = NetHelper.GetWebAppVersion(AppName, ref UpUrl);
+            Version NewVersion;
+            // An empty answer (no server, or no line for this program) does not parse either.
+            if (!Version.TryParse(WebVersion, out NewVersion) || NewVersion <= new Version(NowVersion))
+            {
+                return false;
+            }
+            if (new Version(NowVersion) < new Version(MinVersion))
+            {
+                ShowOnMainWindow("当前版本过低，必须更新到 " + WebVersion, AppName, MessageBoxButtons.OK);
+            }
+            else if (ShowOnMainWindow("发现新版本 " + WebVersion + "，是否现在更新？", AppName, MessageBoxButtons.YesNo) != DialogResult.Yes)
+            {
+                return false;
+            }
+            string Fn = Path.Combine(AppPath, Path.GetFileName(UpUrl));
+            string Err = NetHelper.DownFile(UpUrl, Fn);
+            if (Err != "" || !File.Exists(Fn))
+            {
+                AddLog("新版本下载失败:" + UpUrl + " " + Err, true);
+                return false;
+            }
+            StartProcessByName(Fn);
+            ExitApp();
+            return true;
+        }
+
+        /// <summary>
+        /// Shows a message box on the main window's thread once that window is open: under Mono all
+        /// windows share one X connection, and a box pumped from a second thread can break it.
+        /// </summary>
+        private static DialogResult ShowOnMainWindow(string text, string caption, MessageBoxButtons buttons)
+        {
+            for (int i = 0; i < 100 && Application.OpenForms.Count == 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Form main = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (main != null && main.InvokeRequired)
+            {
+                return (DialogResult)main.Invoke(new Func<DialogResult>(() => MessageBox.Show(main, text, caption, buttons)));
+            }
+            return MessageBox.Show(text, caption, buttons);
+        }
+
+        public static void ExitApp()
+        {
+            isExit = true;
+            Application.Exit();
+            Environment.Exit(0);
+        }
+
+        public static string GetNetAppUpdatePar()
+        {
+            return NetHelper.UpdateUriAddress;
+        }
     }
 
 }

@@ -27,6 +27,15 @@ namespace SELDABEX
         //手动加载默认的URL地址；
         protected static void AddDefaultTestUrl()
         {
+            // APP_UPDATE_URL, when set, is the only address probed (for example a server on this
+            // machine).
+            string setting = Environment.GetEnvironmentVariable("APP_UPDATE_URL");
+            if (!string.IsNullOrEmpty(setting))
+            {
+                csurl.Add(setting);
+                return;
+            }
+
             csurl.Add("http://cdn1.updates.example/app-client");
 
             csurl.Add("http://tool.updates.example/app-client");

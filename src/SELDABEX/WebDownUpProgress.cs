@@ -165,17 +165,17 @@ namespace SELDABEX
                 // is shown in the smallest unit and 1,572,864 shows as 1.
                 if (this.iSpeed > 1048576)
                 {
-                    tmp = (this.iSpeed / 1024 / 1024).ToString() + EncodingNames.ResourceStrings.HCoof7nk8b(4746);
+                    tmp = (this.iSpeed / 1024 / 1024).ToString() + EncodingNames.ResourceStrings.GetString(4746);
                 }
                 else
                 {
                     if (this.iSpeed > 1024)
                     {
-                        tmp = (this.iSpeed / 1024).ToString() + EncodingNames.ResourceStrings.HCoof7nk8b(4758);
+                        tmp = (this.iSpeed / 1024).ToString() + EncodingNames.ResourceStrings.GetString(4758);
                     }
                     else
                     {
-                        tmp = string.Concat(this.iSpeed.ToString(), EncodingNames.ResourceStrings.HCoof7nk8b(4770));
+                        tmp = string.Concat(this.iSpeed.ToString(), EncodingNames.ResourceStrings.GetString(4770));
                     }
                 }
                 return tmp;
