@@ -112,8 +112,9 @@ namespace Backup.Tests
         public void StartUpEntryIsWrittenAndRemoved()
         {
             const string run = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-            // The first key of the path that is missing is removed again at the end.
-            string created = new[] { "SOFTWARE", @"SOFTWARE\Microsoft", @"SOFTWARE\Microsoft\Windows", @"SOFTWARE\Microsoft\Windows\CurrentVersion", run }
+            // The first key of the path that is missing is removed again at the end (Mono's registry
+            // always reports SOFTWARE).
+            string created = new[] { @"SOFTWARE\Microsoft", @"SOFTWARE\Microsoft\Windows", @"SOFTWARE\Microsoft\Windows\CurrentVersion", run }
                 .FirstOrDefault(k => Registry.LocalMachine.OpenSubKey(k) == null);
             Registry.LocalMachine.CreateSubKey(run).Close();
             try
