@@ -107,14 +107,17 @@ namespace Backup.Tests
         {
             // As the launcher does: the probe runs before the check.
             NetHelper.RefreshBaseUrl();
-            server.SetUpdateList("stand-in list\r\nOther 9.0.0.0 http://127.0.0.1/other.exe\r\nBackup 1.0.0.1 http://127.0.0.1/app-client/exe/Backup.exe\r\n");
+            server.SetUpdateList("stand-in list\r\nOdd x.y http://127.0.0.1/odd.exe\r\nBackup 1.0.0.9 http://127.0.0.1/app-client/exe/Backup.exe\r\n");
             string url = "";
-            Assert.Equal("1.0.0.1", NetHelper.GetWebAppVersion("Backup", ref url));
+            Assert.Equal("1.0.0.9", NetHelper.GetWebAppVersion("Backup", ref url));
             Assert.Equal("http://127.0.0.1/app-client/exe/Backup.exe", url);
             Assert.Equal("", NetHelper.GetWebAppVersion("Missing", ref url));
 
-            Assert.False(AppGlobals.CheckAppNewVersion("Backup", "1.0.0.1", "1.0.0.1"));
+            // Any of these asking would wait for a click: versions compare part by part, so
+            // 1.0.0.9 is below 1.0.0.10.
+            Assert.False(AppGlobals.CheckAppNewVersion("Backup", "1.0.0.9", "1.0.0.1"));
             Assert.False(AppGlobals.CheckAppNewVersion("Backup", "1.0.0.10", "1.0.0.1"));
+            Assert.False(AppGlobals.CheckAppNewVersion("Odd", "1.0.0.1", "1.0.0.1"));
             Assert.False(AppGlobals.CheckAppNewVersion("Missing", "1.0.0.1", "1.0.0.1"));
         }
 
