@@ -1,8 +1,9 @@
 using System;
-using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using A0f5xkUSSgWOLRdZVn;
 using L7c5erOdnkSyWL2LkH;
+using SELDABEX;
 
 namespace _80km数据库备份
 {
@@ -52,7 +53,8 @@ namespace _80km数据库备份
                 TKfPH2SCvg7ZTARIMI.PruneOldDirectories(page.Description, page.Length);
             }
             TKfPH2SCvg7ZTARIMI.BackupFiles(exit);
-            textBox1.Text = File.ReadAllText(TKfPH2SCvg7ZTARIMI.GetLogFilePath());
+            // WriteLog writes UTF-8; with nothing backed up today there is no log, and GetFile gives "".
+            textBox1.Text = AppGlobals.GetFile(TKfPH2SCvg7ZTARIMI.GetLogFilePath(), Encoding.UTF8);
         }
     }
 }
