@@ -130,6 +130,8 @@ namespace Backup.Tests
             Assert.Equal("<html>console</html>", NetHelper.HttpGetText("http://127.0.0.1/app-client"));
             Assert.Equal("posted:a=1&b=中", NetHelper.HttpPostText("http://127.0.0.1/post", "a=1&b=中"));
             Assert.Equal(new byte[] { 0, 1, 2, 250 }, NetHelper.DownFile("http://127.0.0.1/file.bin"));
+            // A longer file of the same name is replaced, not overwritten in part.
+            File.WriteAllBytes(dir + "/file.bin", new byte[10]);
             Assert.Equal("", NetHelper.DownFile("http://127.0.0.1/file.bin", dir + "/file.bin"));
             Assert.Equal(new byte[] { 0, 1, 2, 250 }, File.ReadAllBytes(dir + "/file.bin"));
             Assert.Equal(2, NetHelper.DownPic("http://127.0.0.1/pic/1.png").Width);

@@ -577,7 +577,7 @@ namespace SELDABEX
                 return "";
             }
 
-            fs = new System.IO.FileStream(filePath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+            fs = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
 
             try
             {
