@@ -487,6 +487,8 @@ namespace SELDABEX
                 return false;
             }
             string Fn = Path.Combine(AppPath, Path.GetFileName(UpUrl));
+            // An older file of that name must not pass for this download when the request fails.
+            File.Delete(Fn);
             string Err = NetHelper.DownFile(UpUrl, Fn);
             if (Err != "" || !File.Exists(Fn))
             {
