@@ -71,6 +71,20 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public void AnEntryThatCannotBeCopiedIsLeftAndTheNextOneRuns()
+        {
+            string dir = NewDir();
+            string source = Path.Combine(dir, "shop.db");
+            File.WriteAllText(source, "data");
+            OpenWindow(Entry("nowhere", source, "", 0), Entry("shop", source, dir + "/bak", 0)).Dispose();
+
+            System.Threading.Thread run = new System.Threading.Thread(() => TKfPH2SCvg7ZTARIMI.BackupFiles()) { IsBackground = true };
+            run.Start();
+            Assert.True(run.Join(30000));
+            Assert.Equal("data", File.ReadAllText(Path.Combine(dir, "bak", DateTime.Now.ToString("yyyy-MM-dd"), "shop.db")));
+        }
+
+        [Fact]
         public void BackUpNowKeepsTheNewestDatedFoldersAndLeavesUndatedOnes()
         {
             string bak = NewDir();

@@ -23,15 +23,15 @@ namespace A0f5xkUSSgWOLRdZVn
                 string bflj = aj.Value.Description;
                 if (File.Exists(yslj))
                 {
-                    // Retries every 500 ms with no limit until the copy succeeds; a source that
-                    // can never be copied keeps this loop running.
-                    while (true)
+                    // Retries every 500 ms, 10 attempts at most; a source that can never be
+                    // copied is left after them and the next entry runs.
+                    for (int attempt = 0; attempt < 10; attempt++)
                     {
                         try
                         {
                             // A trailing backslash is added only when missing, so both "D:\bak"
-                            // and "D:\bak\" give one separator. An empty Description throws here
-                            // and, being inside the retry loop, retries forever.
+                            // and "D:\bak\" give one separator. An empty Description throws here,
+                            // and every attempt fails.
                             string path = bflj[bflj.Length - 1].ToString() == @"\" ? bflj : bflj + @"\";
                             string name = new FileInfo(yslj).Name;
                             DateTime now = DateTime.Now;
@@ -171,9 +171,9 @@ namespace A0f5xkUSSgWOLRdZVn
         public static string GetLogDirectory()
         {
             string o;
-            // Collapses a doubled separator when StartupPath already ends with a backslash, such
-            // as a drive root.
-            o = (Application.StartupPath + @"\" + "运行日志").Replace(@"\\", @"\");
+            // A StartupPath that already ends with a backslash, such as a drive root, gives no
+            // doubled separator; a network share's leading "\\" stays.
+            o = Application.StartupPath.TrimEnd('\\') + @"\" + "运行日志";
             bool i = !Directory.Exists(o);
             if (i)
             {
