@@ -45,6 +45,12 @@ namespace Backup.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(dir + "/new/folder/data.bin"));
 
             Assert.Equal("abcdefghij", AppGlobals.c_去除不支持的路径字符("a\\b/c:d*e?f\"g<h>i|j"));
+
+            // A plain file name is saved in the current folder.
+            string plain = Guid.NewGuid().ToString("N") + ".txt";
+            AppGlobals.SaveFile(plain, "备份");
+            Assert.Equal("备份", AppGlobals.GetFile(plain));
+            File.Delete(plain);
         }
 
         [Fact]
@@ -97,10 +103,8 @@ namespace Backup.Tests
         [Fact]
         public void Md5UnixTimeAndSplit()
         {
-            // MD5 of "abc" is 900150983cd24fb0d6963f7d28e17f72; each byte is written without a
-            // leading zero, so 0x01 gives "1".
-            Assert.Equal("90150983cd24fb0d6963f7d28e17f72", AppGlobals.ComputeMd5Hex(Encoding.UTF8.GetBytes("abc")));
-            Assert.Equal("90150983cd24fb0d6963f7d28e17f72", AppGlobals.ComputeMd5Text("abc"));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", AppGlobals.ComputeMd5Hex(Encoding.UTF8.GetBytes("abc")));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", AppGlobals.ComputeMd5Text("abc"));
 
             DateTime y2k = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime();
             Assert.Equal(946684800000L, AppGlobals.ConvertDataTimeLong(y2k));
@@ -153,7 +157,8 @@ namespace Backup.Tests
         {
             string marker = WindowTests.NewDir() + "/started";
 
-            AppGlobals.DoProcess("/usr/bin/touch", marker);
+            // The program writes more than a pipe holds before it makes the marker.
+            AppGlobals.DoProcess("/bin/sh", "-c \"seq 100000 && touch " + marker + "\"");
 
             for (int i = 0; i < 100 && !File.Exists(marker); i++)
             {

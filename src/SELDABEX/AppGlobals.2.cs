@@ -135,6 +135,8 @@ namespace SELDABEX
 					b.Process.StartInfo.WorkingDirectory = workDirectory;
 				}
 				b.Process.Start();
+				// Standard output is drained, or a batch that writes more than the pipe holds blocks.
+				b.Process.BeginOutputReadLine();
 				// After starting, the error reader is polled for about 200 ms in 20 ms steps.
 				// Whatever error text has arrived by then is returned, and the process is not
 				// waited on.
@@ -179,6 +181,7 @@ namespace SELDABEX
 					e.Process.StartInfo.WorkingDirectory = workDirectory;
 				}
 				e.Process.Start();
+				e.Process.BeginOutputReadLine();
 				e.Process.StandardInput.AutoFlush = true;
 				if (addExit)
 				{
@@ -208,7 +211,8 @@ namespace SELDABEX
 			{
 				c.Message = c.Message + (string)GetResourceString(810) + ex.Message;
 			}
-			// Always returns the empty string, even when errors were collected in c.Message.
+			// The errors collected in c.Message; empty when none arrived.
+			text = c.Message;
 			return text;
 		}
 
@@ -235,9 +239,15 @@ namespace SELDABEX
 				}
 				process.StartInfo.Arguments = args;
 				process.Start();
+				// Both redirected outputs are drained, or a program that writes more than a pipe
+				// holds blocks.
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				// A program that cannot be started gives the error text.
+				text = ex.Message;
 			}
 			return text;
 		}

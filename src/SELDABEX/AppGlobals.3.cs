@@ -21,19 +21,22 @@ namespace SELDABEX
                     end = Encoding.GetEncoding(936);
                 }
                 // The folder is created first because File.WriteAllText throws when the target
-                // directory does not exist.
+                // directory does not exist; a plain file name has no folder part to create.
                 var Dir = Path.GetDirectoryName(Fn);
-                var IsAdd = !Directory.Exists(Dir);
+                var IsAdd = Dir != "" && !Directory.Exists(Dir);
                 if (IsAdd)
                 {
                     Directory.CreateDirectory(Dir);
                 }
-                // Any existing file is overwritten, and every exception is swallowed, so callers
-                // get no sign of failure.
+                // Any existing file is overwritten; a failure is shown only when ShowErr is true.
                 File.WriteAllText(Fn, txt, end);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (ShowErr)
+                {
+                    MessageBox.Show("文件保存失败:" + ex.Message);
+                }
             }
             return;
         }
@@ -48,7 +51,7 @@ namespace SELDABEX
             try
             {
                 var Dir = Path.GetDirectoryName(Fn);
-                if (!Directory.Exists(Dir))
+                if (Dir != "" && !Directory.Exists(Dir))
                 {
                     Directory.CreateDirectory(Dir);
                 }
@@ -231,7 +234,7 @@ namespace SELDABEX
 
             // Ratio of the horizontal DPI to the 96 DPI baseline; for example, 144 DPI gives 1.5,
             // and a font of 12 becomes 12 / 1.5 = 8.
-            dpiScale = fm.CreateGraphics().DpiX / 96f;//得到系统的分辨率
+            using (Graphics g = fm.CreateGraphics()) dpiScale = g.DpiX / 96f;//得到系统的分辨率
             // At 96 DPI the ratio is exactly 1, so nothing is scaled.
             if (dpiScale == 1f)
             {

@@ -49,10 +49,8 @@ namespace SELDABEX
 			string result = "";
 			for (int i = 0; i < hash.Length; i++)
 			{
-				// Convert.ToString(b, 16) gives no leading zero, so 0x0A adds "a" while 0xFF adds
-				// "ff". The result can be shorter than 32 characters, and hashes compared
-				// elsewhere have to be built the same way.
-				result = (string)ConcatTwo(result, Convert.ToString(hash[i], 16));
+				// Each byte gives two digits, so 0x0A adds "0a" and the result has 32 characters.
+				result = (string)ConcatTwo(result, Convert.ToString(hash[i], 16).PadLeft(2, '0'));
 			}
 			return result;
 		}

@@ -279,11 +279,10 @@ namespace SELDABEX
                 if (systemStartTimeCache == default(DateTime))
                 {
                     _now = DateTime.Now;
-                    // Environment.TickCount is a signed 32-bit count of milliseconds since boot,
-                    // so after about 24.9 days of uptime it turns negative and the derived boot
-                    // time lands in the future; for example a TickCount of 3,600,000 puts the
-                    // start one hour before now.
-                    systemStartTimeCache = _now.AddMilliseconds((double)(0 - Environment.TickCount));
+                    // The Stopwatch timestamp counts from boot in 64 bits, so it does not wrap
+                    // the way Environment.TickCount does after about 24.9 days of uptime; for
+                    // example one hour of uptime puts the start one hour before now.
+                    systemStartTimeCache = _now.AddSeconds(-(double)System.Diagnostics.Stopwatch.GetTimestamp() / System.Diagnostics.Stopwatch.Frequency);
                 }
                 ret = systemStartTimeCache;
                 return ret;
