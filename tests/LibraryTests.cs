@@ -173,6 +173,8 @@ namespace Backup.Tests
             Assert.All(NetHelper.LocalIpS, ip => Assert.True(NetHelper.IsCorrectIP(ip)));
             Assert.False(NetHelper.IsCorrectIP("256.1.1.1"));
             Assert.False(NetHelper.IsCorrectIP("1.2.3.4.5"));
+            Assert.False(NetHelper.IsCorrectIP("1.2.3.4.5.6"));
+            Assert.False(NetHelper.IsCorrectIP("1.2.3.4abc"));
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -94,6 +94,11 @@ namespace Backup.Tests
         [Fact]
         public void ProbeFindsTheServerAndGivesTheUpdateListAddress()
         {
+            // Read before anything filled the mirror list, the address probes the list first.
+            NetHelper.csurl.Clear();
+            NetHelper.ResolvedBase = "";
+            Assert.Equal("http://127.0.0.1/app-order/update.txt", NetHelper.UpdateUriAddress);
+
             NetHelper.RefreshBaseUrl();
 
             Assert.Equal("http://127.0.0.1", NetHelper.ResolvedBase);
@@ -134,6 +139,7 @@ namespace Backup.Tests
             File.WriteAllBytes(dir + "/file.bin", new byte[10]);
             Assert.Equal("", NetHelper.DownFile("http://127.0.0.1/file.bin", dir + "/file.bin"));
             Assert.Equal(new byte[] { 0, 1, 2, 250 }, File.ReadAllBytes(dir + "/file.bin"));
+            Assert.Equal(NetHelper.ConnectionError, NetHelper.DownFile("http://127.0.0.1/missing.bin", dir + "/missing.bin"));
             Assert.Equal(2, NetHelper.DownPic("http://127.0.0.1/pic/1.png").Width);
             Assert.StartsWith(NetHelper.ConnectionError, NetHelper.HttpGetText("http://127.0.0.1:1/"));
         }

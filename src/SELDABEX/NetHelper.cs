@@ -101,7 +101,8 @@ namespace SELDABEX
 
             if (!withBase) return path;
 
-            if (ResolvedBase == "") TestResult();
+            // get_FastUrl fills the mirror list first when nothing has, then probes it.
+            if (ResolvedBase == "") get_FastUrl();
 
             int x = 100;
             while (ResolvedBase == "")
@@ -200,21 +201,25 @@ namespace SELDABEX
                             {
                                 watch.Stop();
                                 double ss2 = watch.Elapsed.TotalMilliseconds;
-                                if (foundUrl == "")
+                                // One probe at a time compares and sets the best time and address.
+                                lock (csurla)
                                 {
-                                    if (bestTime > ss2)
+                                    if (foundUrl == "")
+                                    {
+                                        if (bestTime > ss2)
+                                        {
+                                            bestTime = ss2;
+                                        }
+                                        foundUrl = target.ToString();
+                                        Uri cs = new Uri(target.ToString());
+                                        ResolvedBase = cs.Scheme + "://" + cs.Host;
+                                    }
+                                    else if (bestTime > ss2)
                                     {
                                         bestTime = ss2;
+                                        Uri cs = new Uri(target.ToString());
+                                        ResolvedBase = cs.Scheme + "://" + cs.Host;
                                     }
-                                    foundUrl = target.ToString();
-                                    Uri cs = new Uri(target.ToString());
-                                    ResolvedBase = cs.Scheme + "://" + cs.Host;
-                                }
-                                else if (bestTime > ss2)
-                                {
-                                    bestTime = ss2;
-                                    Uri cs = new Uri(target.ToString());
-                                    ResolvedBase = cs.Scheme + "://" + cs.Host;
                                 }
 
                                 break;
@@ -228,14 +233,14 @@ namespace SELDABEX
                     catch
                     {
                     }
-                    pending--;
+                    Interlocked.Decrement(ref pending);
                 });
 
                 try
                 {
                     foreach (string u in csurla)
                     {
-                        pending++;
+                        Interlocked.Increment(ref pending);
                         Thread thread = new System.Threading.Thread(d);
                         thread.IsBackground = true;
                         thread.Start(u);
@@ -275,7 +280,7 @@ namespace SELDABEX
 
         public static bool IsCorrectIP(string ip)
         {
-            bool flag = Regex.IsMatch(ip, @"[\d]{1,3}\.[\d]{1,3}\.[\d]{1,3}\.[\d]{1,3}");
+            bool flag = Regex.IsMatch(ip, @"^[\d]{1,3}\.[\d]{1,3}\.[\d]{1,3}\.[\d]{1,3}$");
             if (flag)
             {
                 string[] ipArr = ip.Split('.');
@@ -574,7 +579,7 @@ namespace SELDABEX
             reader_ = HttpGetImageStream(FileSourceUrl);
             if (reader_ == null)
             {
-                return "";
+                return ConnectionError;
             }
 
             fs = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
@@ -873,7 +878,7 @@ namespace SELDABEX
             List<int> ports = new List<int>();
             foreach (TcpConnectionInformation ipEndPoint in ipsTCP)
             {
-                if (!ports.Contains(ipEndPoint.RemoteEndPoint.Port)) ports.Add(ipEndPoint.RemoteEndPoint.Port);
+                if (!ports.Contains(ipEndPoint.LocalEndPoint.Port)) ports.Add(ipEndPoint.LocalEndPoint.Port);
             }
             return ports;
         }
